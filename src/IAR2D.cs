@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IAR2D
+{
+    void SetOverlay(GameObject GO);
+}

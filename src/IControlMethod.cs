@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public interface IControlMethod
+{
+    void DisableController();
+    void EnableController();
+    void Sync();
+    void LookAt(Vector3 V);
+    void SetRotation(Quaternion V);
+    GameObject GetObject();
+}

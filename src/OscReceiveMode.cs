@@ -1,0 +1,5 @@
+public enum OscReceiveMode
+{
+    UnicastBroadcast,            
+    UnicastBroadcastMulticast,
+}

@@ -1,0 +1,6 @@
+public enum OscRemoteStatus
+{
+    Connected,
+    Disconnected,
+    Unknown,
+}

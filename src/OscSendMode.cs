@@ -1,0 +1,7 @@
+public enum OscSendMode
+{
+    UnicastToSelf, 
+    Unicast,
+    Broadcast,
+    Multicast,
+}
