@@ -125,6 +125,7 @@ public class LocalIPCServer : MonoBehaviour
             C.StartThread();
             Clients.Add(C);
         }
+        catch (ObjectDisposedException) { } // The listener was stopped in OnDestroy
         finally { 
             Awaiting = false;
         }
