@@ -285,10 +285,9 @@ public class Scene360 : MonoBehaviour
             MR.material.SetTexture("_MainTex", LoadingScene.Tex);
             MR.enabled = true;
 
-            // Width and height are ints, so this divides as integers before the float conversion.
-            // A 4096x2048 image gives (4096/2048)/2 = 1, but a 4000x2048 image also gives 1/2 = 0
-            // under integer math, which makes zz and the offset below infinite.
-            float Ratio = (LoadingScene.Tex.width / LoadingScene.Tex.height) / 2;
+            // Width and height are ints, so the ratio is divided as floats: a 4000x2048 image gives
+            // 0.977 rather than 0.
+            float Ratio = ((float)LoadingScene.Tex.width / LoadingScene.Tex.height) / 2;
             float zz = 1f / Ratio;
 
             // Together with the negative X scale below, this flips the image horizontally so it

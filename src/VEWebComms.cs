@@ -176,7 +176,14 @@ public class VEWebComms : MonoBehaviour
 
         if (AutoStartScript != null)
         {
-            
+            try
+            {
+                ScriptSystem2.Run(gameObject, "<script>" + AutoStartScript + "</script>", string.Empty);
+            }
+            catch (Exception E)
+            {
+                Debug.LogError("Unable to play script - " + E.Message);
+            }
         }
 
 		if (forcedServer != null) {
@@ -260,6 +267,7 @@ public class VEWebComms : MonoBehaviour
 	public void SetMainAsset(string S) {
 		MainAssetSet = true;
 		Debug.LogWarning ("Building Environment Around Asset " + S);
+		Viewer.FirstAssetID = int.Parse (S);
 	}
 
 	private void NavigateTo(GameObject G) {
