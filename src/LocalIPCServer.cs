@@ -125,7 +125,7 @@ public class LocalIPCServer : MonoBehaviour
             C.StartThread();
             Clients.Add(C);
         }
-        catch (ObjectDisposedException) { } // The listener was stopped in OnDestroy
+        catch (Exception) when (!Executing) { } // The listener was stopped in OnDestroy
         finally { 
             Awaiting = false;
         }
