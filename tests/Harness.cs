@@ -107,13 +107,17 @@ public abstract class ViewerTest : IDisposable
             return Await(Client.GetStringAsync("http://127.0.0.1:7444/" + Resource));
     }
 
-    /// <summary>Sends a line on the viewer's IPC port and gives the reply's first line.</summary>
-    protected string Line(TcpClient Client, string Text)
+    /// <summary>Sends a line on the viewer's IPC port and gives the reply's lines.</summary>
+    protected string Line(TcpClient Client, string Text, int Lines = 1)
     {
         StreamWriter W = new StreamWriter(Client.GetStream());
         W.Write(Text + "\n");
         W.Flush();
-        return Await(new StreamReader(Client.GetStream()).ReadLineAsync());
+        StreamReader R = new StreamReader(Client.GetStream());
+        string Reply = Await(R.ReadLineAsync());
+        for (int i = 1; i < Lines; i++)
+            Reply += "\n" + Await(R.ReadLineAsync());
+        return Reply;
     }
 
     protected GameObject Asset(string Name)

@@ -1,0 +1,157 @@
+using System.Net.Sockets;
+using UnityEngine;
+using Xunit;
+
+public class IpcTests : ViewerTest
+{
+    private class Echo : CustomIPCHandler
+    {
+        public Echo()
+        {
+            HandleChar = 'E';
+        }
+
+        public override bool HandleOther(string Command, ControlClient Client)
+        {
+            Client.SendResponse(Command.ToUpper());
+            return true;
+        }
+    }
+
+    private AR2DElement Element(string Name)
+    {
+        return Asset(Name).GetComponentInChildren<AR2DElement>();
+    }
+
+    [Fact]
+    public void SceneRequestMovesToThatScene()
+    {
+        StartShown();
+        Assert.Equal("OK", Http("scene?id=102"));
+        Until(() => Shown(102));
+    }
+
+    [Fact]
+    public void ShowRequestTurnsToTheAsset()
+    {
+        StartShown();
+        Assert.Equal("OK", Http("show?id=202"));
+        Until(() => Facing(Asset("Fire Panel")));
+        Assert.False(Element("Fire Panel").IsOpen);
+    }
+
+    [Fact]
+    public void GoLookAtWithActivateTurnsToTheAssetAndOpensIt()
+    {
+        StartShown();
+        Assert.Equal("OK", Http("golookat?sceneid=101&assetid=202&activate=1"));
+        Until(() => Facing(Asset("Fire Panel")) && Element("Fire Panel").IsOpen);
+    }
+
+    [Fact]
+    public void ActivateRequestOpensTheAsset()
+    {
+        StartShown();
+        Assert.Equal("OK", Http("activate?id=202"));
+        Until(() => Element("Fire Panel").IsOpen);
+        Assert.Equal("Fire Panel", Element("Fire Panel").GetComponent<TextMesh>().text);
+    }
+
+    [Fact]
+    public void RouteRequestPlaysThePathToTheEnd()
+    {
+        StartShown();
+        Assert.Equal("OK", Http("route?scenefrom=101&sceneto=103"));
+        Until(() => Viewer.ExploringPath);
+        Assert.True(Viewer.SkipPathBtn.activeSelf);
+
+        Until(() => Shown(103));
+        Assert.NotEqual(string.Empty, Viewer.Scenes[1].Content);
+        Assert.False(Viewer.SkipPathBtn.activeSelf);
+        Assert.False(Viewer.MouseMovementHandler.LockMovement);
+    }
+
+    [Fact]
+    public void SkipToDestinationLeavesOutTheStepsBetween()
+    {
+        StartShown();
+        Http("route?scenefrom=101&sceneto=103");
+        Until(() => Viewer.ExploringPath);
+        Viewer.SkipToDestination();
+
+        Until(() => Shown(103));
+        Assert.Equal(string.Empty, Viewer.Scenes[1].Content);
+    }
+
+    [Fact]
+    public void SetServerConnectsToTheNewServerAndServerAnswersIt()
+    {
+        StartShown();
+        string Other = Host.Replace("localhost", "127.0.0.1");
+        Assert.Equal("OK", Http("setserver?server=" + Other));
+        Assert.Equal(Other, Http("server"));
+        Until(() => Log.ToString().Split("Scene 101: Lobby").Length == 3);
+        Assert.Equal(Other, PlayerPrefs.GetString("VEServerName"));
+    }
+
+    [Fact]
+    public void LineCommandsListObjectsAndProperties()
+    {
+        StartShown();
+        GameObject.Find("Base/Sphere").AddComponent<SharedProperty>().Name = "Pressure";
+        GameObject.Find("Base").AddComponent<SharedProperty>().Name = "Site";
+        using (TcpClient Client = new TcpClient("127.0.0.1", 7444))
+        {
+            Assert.Equal("Main Camera|0|Sphere|0", Line(Client, "RObjects"));
+            Assert.Equal("Site\nPressure|Sphere", Line(Client, "RProperties|Base", 2));
+        }
+    }
+
+    [Fact]
+    public void ScriptLinesRunAndHoldScriptsGetHandles()
+    {
+        StartShown();
+        using (TcpClient Client = new TcpClient("127.0.0.1", 7444))
+        {
+            Assert.Equal("OK", Line(Client, "S<scriptperspective target=\"*Fire Panel\" angle=\"auto\"/>"));
+            Until(() => Facing(Asset("Fire Panel")));
+            Assert.Null(Viewer.GetComponent<ScriptSystem2>());
+
+            Assert.Equal("0", Line(Client, "H<scriptperspective target=\"*Corridor\" angle=\"auto\"/>"));
+            Assert.Equal("1", Line(Client, "H"));
+            Until(() => Facing(Asset("Corridor")));
+            Assert.Equal(2, Viewer.GetComponentsInChildren<ScriptSystem2>().Length);
+        }
+    }
+
+    [Fact]
+    public void RegisteredHandlerAnswersItsLines()
+    {
+        StartShown();
+        Viewer.GetComponent<LocalIPCServer>().Handlers.Add(new Echo());
+        using (TcpClient Client = new TcpClient("127.0.0.1", 7444))
+            Assert.Equal("PING", Line(Client, "OEping"));
+    }
+
+    [Fact]
+    public void UnknownSceneShowsTheFailureIcon()
+    {
+        StartShown();
+        Http("scene?id=999");
+        Assert.Contains("Failed", Viewer.FailureIcon.GetComponent<Animator>().Triggers);
+        Assert.Equal(BlurControl.BlurState.None, Viewer.BlurManager.State);
+    }
+
+    [Fact]
+    public void NonNumericIdsAndMalformedScriptsAreRefused()
+    {
+        StartShown();
+        Assert.Equal("OK", Http("scene?id=abc"));
+        Assert.Contains("Error parsing AssetID as Integer", Log.ToString());
+        using (TcpClient Client = new TcpClient("127.0.0.1", 7444))
+            Assert.Equal("OK", Line(Client, "S<scriptperspective"));
+        Assert.Contains("Unable to play script", Log.ToString());
+        Frames(30);
+        Assert.True(Shown(101));
+    }
+}
