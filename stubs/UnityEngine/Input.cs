@@ -30,11 +30,6 @@ namespace UnityEngine
 
         public static Vector3 mousePosition { get; private set; }
 
-        public static bool GetMouseButton(int button)
-        {
-            return button >= 0 && button < Buttons && Held[button];
-        }
-
         public static bool GetMouseButtonDown(int button)
         {
             return button >= 0 && button < Buttons && Down[button];

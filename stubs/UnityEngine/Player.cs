@@ -23,7 +23,6 @@ namespace UnityEngine
             frameCount++;
             gameTime += deltaTime;
             Time.deltaTime = deltaTime;
-            Time.time = (float)gameTime;
             Input.NextFrame();
 
             List<Behaviour> all = new List<Behaviour>();
@@ -117,7 +116,6 @@ namespace UnityEngine
             frameCount = 0;
             gameTime = 0;
             Time.deltaTime = 0f;
-            Time.time = 0f;
             Application.QuitRequested = false;
             Input.Clear();
         }
