@@ -20,15 +20,10 @@ namespace UnityEngine
 
         public static string GetString(string key)
         {
-            return GetString(key, "");
-        }
-
-        public static string GetString(string key, string defaultValue)
-        {
             lock (Gate)
             {
                 string value;
-                return Load().Strings.TryGetValue(key, out value) ? value : defaultValue;
+                return Load().Strings.TryGetValue(key, out value) ? value : "";
             }
         }
 
@@ -43,15 +38,10 @@ namespace UnityEngine
 
         public static int GetInt(string key)
         {
-            return GetInt(key, 0);
-        }
-
-        public static int GetInt(string key, int defaultValue)
-        {
             lock (Gate)
             {
                 int value;
-                return Load().Ints.TryGetValue(key, out value) ? value : defaultValue;
+                return Load().Ints.TryGetValue(key, out value) ? value : 0;
             }
         }
 
@@ -86,19 +76,7 @@ namespace UnityEngine
             if (store == null)
             {
                 storePath = FilePath();
-                try
-                {
-                    store = File.Exists(storePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(storePath)) : null;
-                }
-                catch (JsonException)
-                {
-                    // An unreadable file counts as no saved values, and is replaced at the next Set.
-                    store = null;
-                }
-                if (store == null)
-                {
-                    store = new Store();
-                }
+                store = File.Exists(storePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(storePath)) : new Store();
             }
             return store;
         }

@@ -114,11 +114,6 @@ namespace UnityEngine
             return new Quaternion((float)(rx / n), (float)(ry / n), (float)(rz / n), (float)(rw / n));
         }
 
-        public static Quaternion LookRotation(Vector3 forward)
-        {
-            return LookRotation(forward, Vector3.up);
-        }
-
         // The rotation whose Z axis is forward and whose Y axis lies in the plane of forward and up.
         public static Quaternion LookRotation(Vector3 forward, Vector3 up)
         {
