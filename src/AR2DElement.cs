@@ -25,8 +25,7 @@ public class AR2DElement : MonoBehaviour {
             Debug.Log("Showing asset " + ActiveARDIID + ": " + n.InnerText);
         }
 
-        if (GetComponent<AROverlayInstance>() == null)
-            gameObject.AddComponent<AROverlayInstance>();
+        gameObject.AddComponent<AROverlayInstance>();
 
         IsOpen = true;
     }
