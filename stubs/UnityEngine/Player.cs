@@ -105,7 +105,6 @@ namespace UnityEngine
         // Destroys every object at once (with OnDestroy) and clears coroutines, time, quit request and input.
         public static void Reset()
         {
-            pendingDestroy.Clear();
             foreach (GameObject g in roots.ToArray())
             {
                 Object.DestroyNow(g);
@@ -152,7 +151,9 @@ namespace UnityEngine
         // Awake for every component, in the active part of this hierarchy, that has not had it yet.
         internal static void AwakeTree(GameObject root)
         {
-            foreach (GameObject g in Objects(root, true))
+            List<GameObject> tree = new List<GameObject>();
+            AddTree(root, true, tree);
+            foreach (GameObject g in tree)
             {
                 foreach (Component c in g.components.ToArray())
                 {
@@ -162,13 +163,6 @@ namespace UnityEngine
                     }
                 }
             }
-        }
-
-        private static List<GameObject> Objects(GameObject root, bool activeOnly)
-        {
-            List<GameObject> list = new List<GameObject>();
-            AddTree(root, activeOnly, list);
-            return list;
         }
 
         internal static void Awake(Component c)
@@ -281,7 +275,7 @@ namespace UnityEngine
                     continue;
                 }
                 object y = top.Current;
-                if (y is IEnumerator && !(y is WWW))
+                if (y is IEnumerator)
                 {
                     c.stack.Add((IEnumerator)y);
                     continue;

@@ -3,14 +3,9 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        private bool isEnabled = true;
         private Material shared;
 
-        public bool enabled
-        {
-            get { return isEnabled; }
-            set { isEnabled = value; }
-        }
+        public bool enabled { get; set; } = true;
 
         // As in Unity, getting the material gives this renderer's own instance: the first get makes
         // one (a copy of the material that was set, or a new one), so changing it leaves the
