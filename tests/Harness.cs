@@ -20,7 +20,14 @@ public abstract class ViewerTest : IDisposable
     private static int Port;
     protected static string Host => "localhost:" + Port;
     protected Scene360 Viewer;
-    protected readonly StringWriter Log = new StringWriter();
+    private readonly StringWriter Log = new StringWriter();
+    private readonly TextWriter Out;
+
+    /// <summary>What the viewer has logged; read under the console writer's lock, as threads log too.</summary>
+    protected string Logged
+    {
+        get { lock (Out) return Log.ToString(); }
+    }
     protected readonly string Folder = Directory.CreateTempSubdirectory("viewer").FullName;
     private readonly TextWriter Console0 = Console.Out;
 
@@ -40,7 +47,8 @@ public abstract class ViewerTest : IDisposable
         PlayerPrefs.Unload();
         Screen.SetResolution(1920, 1080, true);
         Directory.SetCurrentDirectory(Folder);
-        Console.SetOut(TextWriter.Synchronized(Log));
+        Out = TextWriter.Synchronized(Log);
+        Console.SetOut(Out);
     }
 
     public void Dispose()
@@ -88,7 +96,8 @@ public abstract class ViewerTest : IDisposable
         DateTime End = DateTime.Now.AddSeconds(Seconds);
         while (!Condition())
         {
-            Assert.True(DateTime.Now < End, "Timed out; log:\n" + Log);
+            if (DateTime.Now >= End)
+                Assert.Fail("Timed out; log:\n" + Logged);
             Player.Frame(1f / 60);
             Thread.Sleep(1);
         }

@@ -90,7 +90,7 @@ public class IpcTests : ViewerTest
         string Other = Host.Replace("localhost", "127.0.0.1");
         Assert.Equal("OK", Http("setserver?server=" + Other));
         Assert.Equal(Other, Http("server"));
-        Until(() => Log.ToString().Split("Scene 101: Lobby").Length == 3);
+        Until(() => Logged.Split("Scene 101: Lobby").Length == 3);
         Assert.Equal(Other, PlayerPrefs.GetString("VEServerName"));
     }
 
@@ -147,10 +147,10 @@ public class IpcTests : ViewerTest
     {
         StartShown();
         Assert.Equal("OK", Http("scene?id=abc"));
-        Assert.Contains("Error parsing AssetID as Integer", Log.ToString());
+        Assert.Contains("Error parsing AssetID as Integer", Logged);
         using (TcpClient Client = new TcpClient("127.0.0.1", 7444))
             Assert.Equal("OK", Line(Client, "S<scriptperspective"));
-        Assert.Contains("Unable to play script", Log.ToString());
+        Assert.Contains("Unable to play script", Logged);
         Frames(30);
         Assert.True(Shown(101));
     }

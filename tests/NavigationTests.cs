@@ -36,7 +36,7 @@ public class NavigationTests : ViewerTest
         Go.PopupText.Submit();
         Frames(2);
         Assert.False(Go.PopupText.gameObject.activeSelf);
-        Assert.Contains("Error, not a valid Scene ARDIID", Log.ToString());
+        Assert.Contains("Error, not a valid Scene ARDIID", Logged);
     }
 
     [Fact]
@@ -97,7 +97,7 @@ public class NavigationTests : ViewerTest
         StartShown();
         Http("route?scenefrom=999&sceneto=103");
         Until(() => Shown(103));
-        Assert.Contains("Teleporting instead", Log.ToString());
+        Assert.Contains("Teleporting instead", Logged);
         Assert.Equal(string.Empty, Viewer.Scenes[1].Content);
     }
 

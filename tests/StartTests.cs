@@ -18,7 +18,7 @@ public class StartTests : ViewerTest
         Indicator Sign = Asset("Reception").GetComponent<Indicator>();
         Assert.True(Sign.HasDetail);
         Assert.Equal("Visitors sign in here and collect a \r\nbadge before entering the plant.", Sign.DetailBG.GetComponentInChildren<TextMesh>(true).text);
-        Until(() => Log.ToString().Contains("Alert on asset 201: Pressure above limit"));
+        Until(() => Logged.Contains("Alert on asset 201: Pressure above limit"));
     }
 
     [Fact]
@@ -45,7 +45,7 @@ public class StartTests : ViewerTest
         Player.Reset();
         Start("--res", "wide", "--fs");
         Frames(1);
-        Assert.Contains("Unable to switch to user-provided resolution", Log.ToString());
+        Assert.Contains("Unable to switch to user-provided resolution", Logged);
         Assert.Equal(800, Screen.width);
     }
 
