@@ -91,6 +91,10 @@ public abstract class ViewerTest : IDisposable
             Player.Frame(1f / 60);
     }
 
+    /// <summary>
+    /// Steps frames until the condition holds. Game time runs about twice as fast as real time:
+    /// faster, a blur-out can end before the server's reply that names the hotspots arrives.
+    /// </summary>
     protected void Until(Func<bool> Condition, double Seconds = 10)
     {
         DateTime End = DateTime.Now.AddSeconds(Seconds);
@@ -99,7 +103,7 @@ public abstract class ViewerTest : IDisposable
             if (DateTime.Now >= End)
                 Assert.Fail("Timed out; log:\n" + Logged);
             Player.Frame(1f / 60);
-            Thread.Sleep(1);
+            Thread.Sleep(8);
         }
     }
 
