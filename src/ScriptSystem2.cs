@@ -66,8 +66,10 @@ public class ScriptSystem2 : MonoBehaviour {
         if (C != null)
             Point = C.bounds.center;
 
-        Transform Cam = Camera.main.transform;
-        Cam.GetComponent<MouseMovement>().RotateTo(Quaternion.LookRotation((Point - Cam.position).normalized, Vector3.up));
+        // The view is turned through the viewer's handler, as Scene360.LookAtAsset does: in igloo
+        // mode Camera.main is the igloo camera, which has no MouseMovement.
+        MouseMovement Handler = GetComponent<Scene360>().MouseMovementHandler;
+        Handler.RotateTo(Quaternion.LookRotation((Point - Handler.transform.position).normalized, Vector3.up));
         return true;
     }
 }

@@ -64,10 +64,11 @@ public class StartTests : ViewerTest
     }
 
     [Fact]
-    public void IglooArgumentSwitchesToTheIglooCameraAndPicksAlongItsController()
+    public void IglooArgumentSwitchesToTheIglooCameraPicksAlongItsControllerAndRunsScripts()
     {
-        Start("--server", Host, "--igloo");
-        Until(() => Shown(101));
+        Start("--server", Host, "--igloo", "--script", "<scriptperspective target=\"*Fire Panel\" angle=\"auto\"/>");
+        Until(() => Shown(101) && Facing(Asset("Fire Panel")));
+        Assert.DoesNotContain("Exception", Logged);
         Assert.True(Viewer.IglooCameras[0].activeSelf);
         Assert.False(Viewer.DefaultCamera.enabled);
         Assert.False(Viewer.DefaultCamera.GetComponent<AudioListener>().enabled);
