@@ -1514,7 +1514,9 @@ public class Scene360 : MonoBehaviour
             if (AssetID != -1)
             {
                 // For a scene that has not been loaded yet, hotspots is empty, so NextSceneTarget
-                // is only found for the current or a cached scene.
+                // is only found for the current or a cached scene. ActivateOnLook is set either way,
+                // so LookAtAsset opens the asset on arrival.
+                ActivateOnLook = Activate;
                 foreach (HotSpot spot in scene.hotspots)
                 {
                     Indicator ind = spot.Indicator.GetComponentInChildren<Indicator>();
@@ -1523,7 +1525,6 @@ public class Scene360 : MonoBehaviour
                     {
 
                         NextSceneTarget = spot.Indicator;
-                        ActivateOnLook = Activate;
                         break;
                     }
                 }

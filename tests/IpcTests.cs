@@ -41,11 +41,11 @@ public class IpcTests : ViewerTest
     }
 
     [Fact]
-    public void GoLookAtWithActivateTurnsToTheAssetAndOpensIt()
+    public void GoLookAtWithActivateGoesToTheSceneTurnsToTheAssetAndOpensIt()
     {
         StartShown();
-        Assert.Equal("OK", Http("golookat?sceneid=101&assetid=202&activate=1"));
-        Until(() => Facing(Asset("Fire Panel")) && Element("Fire Panel").IsOpen);
+        Assert.Equal("OK", Http("golookat?sceneid=102&assetid=203&activate=1"));
+        Until(() => Shown(102) && Facing(Asset("Valve 7")) && Element("Valve 7").IsOpen);
     }
 
     [Fact]
