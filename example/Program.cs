@@ -31,11 +31,13 @@ public static class Program
         CameraObject.AddComponent<AudioListener>();
         MouseMovement Mouse = CameraObject.AddComponent<MouseMovement>();
         BlurControl Blur = CameraObject.AddComponent<BlurControl>();
+        CameraObject.AddComponent<SharedProperty>().Name = "View";
 
         GameObject Sphere = new GameObject("Sphere");
         Sphere.transform.parent = Base.transform;
         Sphere.AddComponent<MeshRenderer>();
         Sphere.AddComponent<SphereCollider>().radius = 5;
+        Sphere.AddComponent<SharedProperty>().Name = "Panorama";
 
         GameObject Template = new GameObject("Indicator");
         Indicator Ind = Template.AddComponent<Indicator>();
@@ -109,6 +111,8 @@ public static class Program
         CameraList List = ListObject.AddComponent<CameraList>();
         List.Viewer = Viewer;
         List.ParentUI = ListObject;
+        // The list is dragged by the user: Unity's drag trigger calls OnDrag and EndDrag.
+        ListObject.AddComponent<MouseLock>().MM = Mouse;
         GameObject Button = Child(ListObject, "CameraButton");
         List.ButtonTemplate = Button.AddComponent<CameraSelectButton>();
         Child(Button, "Label").AddComponent<Text>();

@@ -15,10 +15,8 @@ public class InputTests : ViewerTest
         Frames(1);
     }
 
-    [Fact]
-    public void DraggingTurnsTheViewAndOpensNoLink()
+    private void Drag()
     {
-        StartShown();
         Input.MoveMouse(Centre);
         Input.PressMouseButton(0);
         Frames(1);
@@ -26,11 +24,32 @@ public class InputTests : ViewerTest
         Frames(1);
         Input.ReleaseMouseButton(0);
         Frames(1);
+    }
+
+    [Fact]
+    public void DraggingTurnsTheViewAndOpensNoLink()
+    {
+        StartShown();
+        Drag();
 
         Assert.Equal(30, Viewer.MouseMovementHandler.Yaw, 3);
         Assert.Equal(BlurControl.BlurState.None, Viewer.BlurManager.State);
         Frames(30);
         Assert.Equal(101, Viewer.currentScene.ARDIID);
+    }
+
+    [Fact]
+    public void DraggingTheCameraListLocksTheViewUntilTheDragEnds()
+    {
+        StartShown();
+        MouseLock Lock = GameObject.Find("CameraList").GetComponent<MouseLock>();
+        Lock.OnDrag();
+        Drag();
+        Assert.Equal(0, Viewer.MouseMovementHandler.Yaw, 3);
+
+        Lock.EndDrag();
+        Drag();
+        Assert.Equal(30, Viewer.MouseMovementHandler.Yaw, 3);
     }
 
     [Fact]

@@ -98,12 +98,10 @@ public class IpcTests : ViewerTest
     public void LineCommandsListObjectsAndProperties()
     {
         StartShown();
-        GameObject.Find("Base/Sphere").AddComponent<SharedProperty>().Name = "Pressure";
-        GameObject.Find("Base").AddComponent<SharedProperty>().Name = "Site";
         using (TcpClient Client = new TcpClient("127.0.0.1", 7444))
         {
             Assert.Equal("Main Camera|0|Sphere|0", Line(Client, "RObjects"));
-            Assert.Equal("Site\nPressure|Sphere", Line(Client, "RProperties|Base", 2));
+            Assert.Equal("View|Main Camera\nPanorama|Sphere", Line(Client, "RProperties|Base", 2));
         }
     }
 
