@@ -83,6 +83,7 @@ public class StartTests : ViewerTest
         string Example = Path.Combine(System.AppContext.BaseDirectory, "Example.dll");
         ProcessStartInfo Info = new ProcessStartInfo("dotnet", "\"" + Example + "\" --server " + Host);
         Info.RedirectStandardOutput = true;
+        Info.RedirectStandardInput = true;
         Info.Environment["XDG_DATA_HOME"] = Folder;
         using (Process P = Process.Start(Info))
         {

@@ -82,14 +82,24 @@ namespace UnityEngine
             }
         }
 
-        // Runs frames in real time, about 60 a second, until Application.Quit is called.
+        // Runs frames in real time, about 60 a second, until Application.Quit is called. When its input is a
+        // terminal, each key typed there that KeyCode names (ConsoleKey shares those names) is pressed in Input.
         public static void Run()
         {
             Stopwatch clock = Stopwatch.StartNew();
             double last = 0;
             float deltaTime = 1f / 60f;
+            bool terminal = !Console.IsInputRedirected;
             while (!Application.QuitRequested)
             {
+                while (terminal && Console.KeyAvailable)
+                {
+                    string key = Console.ReadKey(true).Key.ToString();
+                    if (Enum.IsDefined(typeof(KeyCode), key))
+                    {
+                        Input.PressKey(Enum.Parse<KeyCode>(key));
+                    }
+                }
                 Frame(deltaTime);
                 double spent = clock.Elapsed.TotalSeconds - last;
                 if (spent < 1.0 / 60.0)
