@@ -92,8 +92,8 @@ public abstract class ViewerTest : IDisposable
     }
 
     /// <summary>
-    /// Steps frames until the condition holds. Game time runs about twice as fast as real time:
-    /// faster, a blur-out can end before the server's reply that names the hotspots arrives.
+    /// Steps frames until the condition holds, about 60 a second as Player.Run does: faster, a
+    /// blur-out can end before the server's reply that names the hotspots arrives.
     /// </summary>
     protected void Until(Func<bool> Condition, double Seconds = 10)
     {
@@ -103,7 +103,7 @@ public abstract class ViewerTest : IDisposable
             if (DateTime.Now >= End)
                 Assert.Fail("Timed out; log:\n" + Logged);
             Player.Frame(1f / 60);
-            Thread.Sleep(8);
+            Thread.Sleep(16);
         }
     }
 
