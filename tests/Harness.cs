@@ -33,6 +33,10 @@ public abstract class ViewerTest : IDisposable
 
     static ViewerTest()
     {
+        // The server replacement runs in this process, on pool threads that block, as the test's
+        // own thread does: at the default minimum the pool waits up to a second before it adds a
+        // thread, and a reply that comes that late misses a transition.
+        ThreadPool.SetMinThreads(32, 32);
         TcpListener Probe = new TcpListener(System.Net.IPAddress.Loopback, 0);
         Probe.Start();
         Port = ((System.Net.IPEndPoint)Probe.LocalEndpoint).Port;
