@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 using System.Text;
+using System.Globalization;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;
@@ -304,6 +305,10 @@ public class Scene360 : MonoBehaviour
         else
         {
             Debug.LogError("Couldn't access " + URLToUse + tex + " " + Fetcher.error);
+
+            // A failed download ends the transition: the current scene is built and shown again.
+            if (currentScene != null)
+                LoadScene(currentScene);
         }
     }
 
@@ -343,6 +348,10 @@ public class Scene360 : MonoBehaviour
         else
         {
             Debug.LogError("Couldn't access " + URLToUse + tex);
+
+            // A failed download ends the transition: the current scene is built and shown again.
+            if (currentScene != null)
+                LoadScene(currentScene);
         }
     }
 
@@ -419,12 +428,12 @@ public class Scene360 : MonoBehaviour
                     if (n.Name == "min")
                     {
                         // Min is stored in y and max in x of TiltLimit.
-                        TiltLimit.y = float.Parse(n.InnerText);
+                        TiltLimit.y = float.Parse(n.InnerText, CultureInfo.InvariantCulture);
                     }
 
                     if (n.Name == "max")
                     {
-                        TiltLimit.x = float.Parse(n.InnerText);
+                        TiltLimit.x = float.Parse(n.InnerText, CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -440,12 +449,12 @@ public class Scene360 : MonoBehaviour
             {
                 if (n.Name == "levelroll")
                 {
-                    newScene.Corrections.x = float.Parse(n.InnerText.Trim());
+                    newScene.Corrections.x = float.Parse(n.InnerText.Trim(), CultureInfo.InvariantCulture);
                 }
 
                 if (n.Name == "levelpitch")
                 {
-                    newScene.Corrections.y = float.Parse(n.InnerText.Trim());
+                    newScene.Corrections.y = float.Parse(n.InnerText.Trim(), CultureInfo.InvariantCulture);
                 }
 
             }
@@ -465,7 +474,7 @@ public class Scene360 : MonoBehaviour
                 {
                     if (n.Name == "pannorth")
                     {
-                        newScene.Corrections.z = float.Parse(n.InnerText.Trim());
+                        newScene.Corrections.z = float.Parse(n.InnerText.Trim(), CultureInfo.InvariantCulture);
 
                     }
                 }
@@ -540,10 +549,10 @@ public class Scene360 : MonoBehaviour
                                 // Pan and tilt are degrees. A vertex that lacks either one
                                 // defaults that coordinate to 0.
                                 if (vn.Name == "pan")
-                                    vert.x = float.Parse(vn.InnerText);
+                                    vert.x = float.Parse(vn.InnerText, CultureInfo.InvariantCulture);
 
                                 if (vn.Name == "tilt")
-                                    vert.y = float.Parse(vn.InnerText);
+                                    vert.y = float.Parse(vn.InnerText, CultureInfo.InvariantCulture);
                             }
 
                             spot.verts.Add(vert);
@@ -552,7 +561,9 @@ public class Scene360 : MonoBehaviour
                 }
             }
 
-            newScene.hotspots.Add(spot);
+            // A hotspot with no polygon gets no Indicator, so it is left out of the list.
+            if (spot.verts.Count > 0)
+                newScene.hotspots.Add(spot);
 
         }
 
@@ -567,7 +578,7 @@ public class Scene360 : MonoBehaviour
                 {
                     // This writes to currentScene, which LoadScene has already set to newScene, so
                     // both refer to the same object.
-                    currentScene.NorthOffset = float.Parse(n.InnerText);
+                    currentScene.NorthOffset = float.Parse(n.InnerText, CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -591,8 +602,8 @@ public class Scene360 : MonoBehaviour
 
         foreach (HotSpot spot in scene.hotspots)
         {
-            // A hotspot with no polygon gets no Indicator. Several later loops dereference
-            // spot.Indicator without checking, so such hotspots are unsafe to keep in the list.
+            // A hotspot with no polygon gets no Indicator. LoadFile leaves such hotspots out of the
+            // list, since several later loops dereference spot.Indicator without checking.
             if (spot.verts == null || spot.verts.Count == 0)
             {
                 continue;
@@ -1188,7 +1199,7 @@ public class Scene360 : MonoBehaviour
         // server lookup. This runs even when the request failed.
         foreach (HotSpot spot in currentScene.hotspots)
         {
-            if (spot.IDName == string.Empty && spot.Title != String.Empty)
+            if (string.IsNullOrEmpty(spot.IDName) && spot.Title != String.Empty)
             {
                 spot.Indicator.SetActive(true);
                 Indicator Ia = spot.Indicator.GetComponent<Indicator>();
@@ -1532,7 +1543,7 @@ public class Scene360 : MonoBehaviour
 
             // When the target is in the current scene, this only turns the view and skips the
             // transition.
-            if (currentScene.ARDIID == SceneID && AssetID != -1)
+            if (currentScene != null && currentScene.ARDIID == SceneID && AssetID != -1)
             {
 
                 LookAtAsset(AssetID);
@@ -1560,7 +1571,8 @@ public class Scene360 : MonoBehaviour
             }
 
 
-            DeactivateAllIndicators();
+            if (currentScene != null)
+                DeactivateAllIndicators();
 
             // Update waits for the Blurred state, then preloads the next scene. LoadScene then
             // blurs out, and LookAtAssetID is applied once the state returns to None.
@@ -1924,19 +1936,22 @@ public class Scene360 : MonoBehaviour
                         foreach (Scene s in Scenes)
                         {
                             // The link's ARDIID is taken as the target scene id. When nothing
-                            // matches, nextScene stays null and the blur runs with no scene to
-                            // preload.
+                            // matches, nextScene stays null and no transition starts, since there
+                            // is no scene to preload.
                             if (s.ARDIID == Ind.ARDIID)
                             {
                                 nextScene = s;
                                 break;
                             }
                         }
-                        LoadingNextScene = true;
-                        BlurManager.State = BlurControl.BlurState.BlurIn;
-                        BlurManager.MaxWalk = SceneBuilder360.GetTransitionWalk(currentScene, nextScene);
+                        if (nextScene != null)
+                        {
+                            LoadingNextScene = true;
+                            BlurManager.State = BlurControl.BlurState.BlurIn;
+                            BlurManager.MaxWalk = SceneBuilder360.GetTransitionWalk(currentScene, nextScene);
 
-                        BlurManager.TransitionOffset = rh.collider.bounds.center;
+                            BlurManager.TransitionOffset = rh.collider.bounds.center;
+                        }
                     }
                     else if (Ind != null && Ind.ARDIID != 0)
                     {

@@ -72,6 +72,12 @@ public class InputTests : ViewerTest
     public void ClickingALinkWalksToThatScene()
     {
         StartShown();
+        Scene360.Scene Corridor = Viewer.Scenes[1];
+        Viewer.Scenes.Remove(Corridor);
+        Click(Centre);
+        Assert.Equal(BlurControl.BlurState.None, Viewer.BlurManager.State);
+
+        Viewer.Scenes.Add(Corridor);
         Click(Centre);
         Assert.Equal(BlurControl.BlurState.BlurIn, Viewer.BlurManager.State);
         Frames(10);

@@ -29,6 +29,15 @@ public class IpcTests : ViewerTest
         StartShown();
         Assert.Equal("OK", Http("scene?id=102"));
         Until(() => Shown(102));
+        Assert.True(Asset("Exit").GetComponent<Indicator>().HasDetail);
+        Assert.Equal(4, Viewer.currentScene.hotspots.Count);
+
+        Viewer.Scenes[2].TextureName = "/missing.png";
+        Http("scene?id=103");
+        Until(() => Logged.Contains("Couldn't access"));
+        Until(() => Shown(102));
+        Http("scene?id=101");
+        Until(() => Shown(101));
     }
 
     [Fact]

@@ -68,6 +68,18 @@ public class NavigationTests : ViewerTest
     }
 
     [Fact]
+    public void NavigateToAssetBeforeAnySceneIsShownJumpsThere()
+    {
+        Start("--server", Host);
+        Until(() => Viewer.FirstScene != -1);
+        Viewer.Scenes[0].TextureName = "/missing.png";
+        Until(() => Logged.Contains("Couldn't access"));
+
+        Viewer.NavigateToAsset(203);
+        Until(() => Shown(102) && Facing(Asset("Valve 7")));
+    }
+
+    [Fact]
     public void SetServerAndAssetStartsAtTheAssetAndRemoteControlMoves()
     {
         Start();

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
@@ -37,6 +38,24 @@ public class RuleTests : ViewerTest
         Material M = Viewer.SceneSphere.GetComponent<MeshRenderer>().material;
         Assert.Equal(4000, M.GetTexture("_MainTex").width);
         Assert.Equal(2048f / 4000 * 2, M.GetTextureOffset("_MainTex").y, 4);
+    }
+
+    [Fact]
+    public void DecimalsInTheHotspotFileReadTheSameUnderACommaLocale()
+    {
+        CultureInfo Culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            StartShown();
+            Http("scene?id=103");
+            Until(() => Shown(103));
+            Assert.Equal(15.5f, Viewer.currentScene.NorthOffset);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = Culture;
+        }
     }
 
     private static ControlClient Receiver(out TcpClient Sender)
