@@ -16,9 +16,7 @@ public class ARDIServer : MonoBehaviour {
     public void Connect(string Server)
     {
         string[] Parts = Server.Split(':');
-        WebPortNumber = 80;
-        if (Parts.Length > 1)
-            WebPortNumber = int.Parse(Parts[1]);
+        WebPortNumber = Parts.Length > 1 ? int.Parse(Parts[1]) : 80;
 
         WebServerURL = Parts[0] + ":" + WebPortNumber;
         WebURL = WebServerURL;

@@ -69,7 +69,7 @@ public class ControlClient
         byte[] SZ = new byte[4];
 
         Stream Str = Socket.GetStream();
-        Str.Read(SZ, 0, 4);
+        Str.ReadExactly(SZ, 0, 4);
 
         int Size = BitConverter.ToInt32(SZ, 0);
 
@@ -180,7 +180,7 @@ public class ControlClient
                     }
                     else
                     {
-                        string[] KeyValue = Line.Split(':');
+                        string[] KeyValue = Line.Split(new char[] { ':' }, 2);
                         if (KeyValue.Length > 1)
                         {
                             // Don't Repeat Host, Connection, or Accept
@@ -202,7 +202,12 @@ public class ControlClient
                         }
                     }
                 }
-                else
+                else if (Line.EndsWith(" HTTP/1.1"))
+                {
+                    // Any other HTTP request comes from a browser: none of its lines is a command
+                    Close();
+                }
+                else if (Line != string.Empty)
                 {
                     Srv.Command(Line[0], Line.Substring(1), this);
                 }
@@ -218,6 +223,16 @@ public class ControlClient
     {
         try
         {
+            // A browser names the page that sends a request. Only the connected server's pages may
+            // command the viewer, by a cors request; the user's own address bar and other programs
+            // name no page.
+            string Server = Srv.Srv.WebServerURL, Origin, Mode;
+            if (Srv.Srv.WebPortNumber == 80) Server = Server.Replace(":80", string.Empty);
+            bool FromPage = Parameters.ContainsKey("Origin") || (Parameters.ContainsKey("Sec-Fetch-Site") && Parameters["Sec-Fetch-Site"] != "none");
+            bool FromServer = Parameters.TryGetValue("Origin", out Origin) && Origin == "http://" + Server && (!Parameters.TryGetValue("Sec-Fetch-Mode", out Mode) || Mode == "cors");
+            if (FromPage && !FromServer)
+                throw new UnauthorizedAccessException("Request from another site's page");
+
             if (WebResource == "show")
             {
                 string AssetID = Parameters["id"];
@@ -240,9 +255,12 @@ public class ControlClient
                     if (Srv.Srv.WebPortNumber == 80) Resp = Resp.Replace(":80", string.Empty);
                     if (Resp != Parameters["server"])
                         Srv.Srv.Connect(Parameters["server"]);
+                    SendResponse("OK");
                 }
-                catch { }
-                SendResponse("OK");
+                catch
+                {
+                    SendErrorResponse();
+                }
             }
 
             if (WebResource == "scene")
@@ -300,6 +318,7 @@ public class ControlClient
         {
             Wrtr.WriteLine("HTTP/1.1 500 Server Error");
             Wrtr.WriteLine(string.Empty);
+            Wrtr.Flush();
             Close();
         }
     }

@@ -82,7 +82,7 @@ public class LocalIPCServer : MonoBehaviour
         C.Originator = Orig;
         try
         {
-            QueueUpdate.WaitOne(500);
+            QueueUpdate.WaitOne();
             Commands.Add(C);
         }
         finally
@@ -100,6 +100,7 @@ public class LocalIPCServer : MonoBehaviour
 
     private void OnDestroy()
     {
+        lock (Clients)
         foreach (ControlClient C in Clients)
         {
             try
@@ -123,7 +124,7 @@ public class LocalIPCServer : MonoBehaviour
             C.Wrtr = new System.IO.StreamWriter(C.Socket.GetStream());  // Text Writer
             C.Srv = this;                                               // Full Reference
             C.StartThread();
-            Clients.Add(C);
+            lock (Clients) Clients.Add(C);
         }
         catch (Exception) when (!Executing) { } // The listener was stopped in OnDestroy
         finally { 
@@ -176,6 +177,7 @@ public class LocalIPCServer : MonoBehaviour
     private void Update()
     {
         // Cleanup Sockets
+        lock (Clients)
         for (int i = Clients.Count - 1; i >= 0; i--)
         {
             try
@@ -208,7 +210,7 @@ public class LocalIPCServer : MonoBehaviour
         // Process any "non-passive" commands (anything that changes the scene graph)
         try
         {
-            QueueUpdate.WaitOne(50);
+            QueueUpdate.WaitOne();
 
             for (int i = 0; i < Commands.Count; i++)
             {
@@ -335,8 +337,8 @@ public class LocalIPCServer : MonoBehaviour
 
                     Debug.Log("Splitting Command: " + QC.Command);
                     string[] Params = QC.Command.Split('/');
-                    AssetBase = int.Parse(Params[0]);
-                    AssetID = int.Parse(Params[1]);
+                    if (!int.TryParse(Params[0], out AssetBase)) AssetBase = -1;
+                    if (Params.Length < 2 || !int.TryParse(Params[1], out AssetID)) AssetID = -1;
                     if (Params.Length > 2)
                     {
                         if (Params[2] == "1" || Params[2] == "true")

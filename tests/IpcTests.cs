@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
@@ -101,6 +103,22 @@ public class IpcTests : ViewerTest
         Assert.Equal(Other, Http("server"));
         Until(() => Logged.Split("Scene 101: Lobby").Length == 3);
         Assert.Equal(Other, PlayerPrefs.GetString("VEServerName"));
+
+        Assert.Equal(HttpStatusCode.InternalServerError, FromPage("setserver?server=" + Host, "Origin", "http://elsewhere.example"));
+        Assert.Equal(HttpStatusCode.InternalServerError, FromPage("setserver?server=" + Host, "Sec-Fetch-Site", "cross-site"));
+        Assert.Equal(Other, Http("server"));
+        Assert.Equal(HttpStatusCode.OK, FromPage("setserver?server=" + Host, "Origin", "http://" + Other));
+        Assert.Equal(Host, Http("server"));
+    }
+
+    /// <summary>A GET on the IPC port as a browser sends it for a page, with one of its headers.</summary>
+    private HttpStatusCode FromPage(string Resource, string Header, string Value)
+    {
+        using (HttpClient Client = new HttpClient())
+        {
+            Client.DefaultRequestHeaders.Add(Header, Value);
+            return Await(Client.GetAsync("http://127.0.0.1:7444/" + Resource)).StatusCode;
+        }
     }
 
     [Fact]
