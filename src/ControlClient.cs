@@ -242,18 +242,14 @@ public class ControlClient
 
             if (WebResource == "server")
             {
-                string Resp = Srv.Srv.WebServerURL;
-                if (Srv.Srv.WebPortNumber == 80) Resp = Resp.Replace(":80", string.Empty);
-                SendResponse(Resp);
+                SendResponse(Server);
             }
 
             if (WebResource == "setserver")
             {
                 try
                 {
-                    string Resp = Srv.Srv.WebServerURL;
-                    if (Srv.Srv.WebPortNumber == 80) Resp = Resp.Replace(":80", string.Empty);
-                    if (Resp != Parameters["server"])
+                    if (Server != Parameters["server"])
                         Srv.Srv.Connect(Parameters["server"]);
                     SendResponse("OK");
                 }
