@@ -3,7 +3,6 @@ using System;
 using System.IO;
 using System.Net.Sockets;
 using System.Threading;
-using static LocalIPCServer;
 
 public class ControlClient
 {

@@ -6,9 +6,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using UnityEngine;
-using static ARDIServer;
-using static LocalIPCServer;
-using static System.Net.Mime.MediaTypeNames;
 
 public class LocalIPCServer : MonoBehaviour
 {
