@@ -19,8 +19,6 @@ public class ControlClient
     private bool Waiting = false;
     private Dictionary<string, string> Parameters;
 
-    static Dictionary<string, int> dc = null;
-
     public class BlobDownload
     {
         public int Size, TotalRead;

@@ -176,16 +176,12 @@ public class Scene360 : MonoBehaviour
         // it is 69.12 here and 6.912 after Update.
         MoveCheck = Screen.width * Screen.height / (MoveThreshold * 10000f);
 
-        ARDIServer Srv = DataCore.GetCore().GetComponent<ARDIServer>();
-
         if (AlertManager == null)
         {
             AlertManager = DataCore.GetCore().GetComponent<AlertHandler>();
         }
 
         mainCam = Camera.main;
-
-        int i = 0;
 
         foreach(string s in System.Environment.GetCommandLineArgs())
         {
@@ -289,7 +285,6 @@ public class Scene360 : MonoBehaviour
             // Width and height are ints, so the ratio is divided as floats: a 4000x2048 image gives
             // 0.977 rather than 0.
             float Ratio = ((float)LoadingScene.Tex.width / LoadingScene.Tex.height) / 2;
-            float zz = 1f / Ratio;
 
             // Together with the negative X scale below, this flips the image horizontally so it
             // reads correctly from inside the sphere.
@@ -888,8 +883,6 @@ public class Scene360 : MonoBehaviour
 
         if (Failed == false)
         {
-            ARDIServer Srv = DataCore.GetCore().GetComponent<ARDIServer>();
-
             WWWForm WebForm = new WWWForm();
 
 
@@ -1032,8 +1025,6 @@ public class Scene360 : MonoBehaviour
         Debug.Log("SelectAsset Recieved: " + ID);
 
         string WebServer = DataCore.GetCore().GetComponent<ARDIServer>().WebServerURL;
-
-        string RequestString = "http://" + WebServer + "/api/360/camerasearch?query=%23" + ID + "&version=2";
 
         WWWForm WebForm = new WWWForm();
         WebForm.AddField("query", "#" + ID.ToString());
@@ -1955,7 +1946,6 @@ public class Scene360 : MonoBehaviour
                     }
                     else if (Ind != null && Ind.ARDIID != 0)
                     {
-                        ARDIServer Srv = DataCore.GetCore().GetComponent<ARDIServer>();
                         AR2DElement Elm = SelectedObject.GetComponentInChildren<AR2DElement>();
                         Elm.ActiveARDIID = Ind.ARDIID;
                         Elm.enabled = true;
