@@ -39,7 +39,6 @@ public class VEWebComms : MonoBehaviour
 		Debug.Log("Starting Web Comms Module");
     	AS = DataCore.GetCore().GetComponent<ARDIServer>();
 
-		bool LoadedMap = false;
 		string forcedServer = null;
 
 		Debug.Log("The server isn't given from an external agency (webplayer or webgl)");
@@ -223,7 +222,6 @@ public class VEWebComms : MonoBehaviour
         }
         if (SQ[0] == "route")
         {
-            string[] SPath = SQ[2].Split('/');
             Loc.Command('U', SQ[2], null);
         }
     }
@@ -233,7 +231,6 @@ public class VEWebComms : MonoBehaviour
 		ServerName = S;
 		Debug.Log ("Setting Server Name To " + S);
 		string[] Parts = S.Split (':');
-		string server = Parts [0]; 
 		int port = 80;
 		if (Parts.Length > 1)
 			port = int.Parse (Parts [1]);
@@ -252,7 +249,6 @@ public class VEWebComms : MonoBehaviour
 
 		S = compParts [0];
 		string[] Parts = S.Split (':');
-		string server = Parts [0]; 
 		int port = 80;
 		if (Parts.Length > 1)
 			port = int.Parse (Parts [1]);
@@ -274,14 +270,14 @@ public class VEWebComms : MonoBehaviour
 		Identity I = G.GetComponent<Identity>();
 		string Command = "<script><scriptperspective target=\"*" + I.Name + "\" angle=\"auto\"/></script>";
         Debug.Log("Running " + Command);
-        ScriptSystem2 S2 = ScriptSystem2.Run(gameObject, Command, string.Empty);
+        ScriptSystem2.Run(gameObject, Command, string.Empty);
     }
 
     public void ShowAssetID(string ID)
     {
         SearchIndex SIdx = DataCore.GetCore().GetComponent<SearchIndex>();
 
-        SearchIndex.SearchResult [] SR = SIdx.SearchForID(int.Parse(ID));
+        SIdx.SearchForID(int.Parse(ID));
     }
 
     public void ShowAssetRelationships(string ID)
@@ -292,6 +288,6 @@ public class VEWebComms : MonoBehaviour
             SIdx = DataCore.GetCore().AddComponent<SearchIndex>();
             SIdx.Reload();
         }
-        SearchIndex.SearchResult[] SR = SIdx.SearchForID(int.Parse(ID));
+        SIdx.SearchForID(int.Parse(ID));
     }
 }
