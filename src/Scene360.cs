@@ -836,9 +836,6 @@ public class Scene360 : MonoBehaviour
     {
         string WebServer = DataCore.GetCore().GetComponent<ARDIServer>().WebServerURL;
 
-        // EndScene here still holds a stale value, and this string is replaced before it is used.
-        string RequestString = "http://" + WebServer + "/asset/route?from=" + StartScene + "&to=" + EndScene + "&format=xml";
-
         bool Failed = false;
 
         bool TargetIsScene = false;
@@ -891,7 +888,7 @@ public class Scene360 : MonoBehaviour
 
             Debug.LogWarning("Requesting Route From " + StartScene.ToString() + " to " + EndScene.ToString());
 
-            RequestString = "http://" + WebServer + "/api/360/route";
+            string RequestString = "http://" + WebServer + "/api/360/route";
             WWW Fetcher = new WWW(RequestString, WebForm);
 
             yield return Fetcher;
