@@ -1072,7 +1072,7 @@ public class Scene360 : MonoBehaviour
     public string SplitIt(string S, int MaxChars)
     {
         StringBuilder sb = new StringBuilder();
-        string[] Words = S.Split(" "[0]);
+        string[] Words = S.Split(' ');
         int Chars = 0; // The number of characters on the current line so far.
         foreach (string W in Words)
         {
