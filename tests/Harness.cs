@@ -29,7 +29,7 @@ public abstract class ViewerTest : IDisposable
         get { lock (Out) return Log.ToString(); }
     }
     protected readonly string Folder = Directory.CreateTempSubdirectory("viewer").FullName;
-    private readonly TextWriter Console0 = Console.Out;
+    private readonly TextWriter OriginalOut = Console.Out;
 
     static ViewerTest()
     {
@@ -58,7 +58,7 @@ public abstract class ViewerTest : IDisposable
     public void Dispose()
     {
         Player.Reset();
-        Console.SetOut(Console0);
+        Console.SetOut(OriginalOut);
     }
 
     /// <summary>Starts the viewer as if run with these command line arguments.</summary>
